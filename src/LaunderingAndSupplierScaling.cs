@@ -56,9 +56,14 @@ namespace CrewScaling
 			}
 		}
 
-		// Leaving a session drops the cached values; business objects are rebuilt on the next load.
+		// Leaving a session writes the cached values back and drops them; business objects are rebuilt on the next load.
 		internal static void ResetSession()
 		{
+			float v;
+			foreach (Business business in Business.Businesses)
+			{
+				if (business != null && vanillaCapacity.TryGetValue(business.GetInstanceID(), out v)) business.LaunderCapacity = v;
+			}
 			vanillaCapacity.Clear();
 		}
 	}

@@ -4,6 +4,8 @@ using HarmonyLib;
 using MelonLoader;
 using ScheduleOne.Variables;
 
+[assembly: MelonInfo(typeof(CrewScaling.CrewScalingMod), "CrewScaling", CrewScaling.CrewScalingMod.Version, "CrewScaling")]
+
 namespace CrewScaling
 {
 	/// <summary>
