@@ -73,7 +73,7 @@ public static class Host
 
 public static class Program
 {
-	private static void Show(string what, object value, object vanilla) => Console.WriteLine($"  {what}: {value} (vanilla {vanilla})");
+	private static void Show(string what, object value, object vanilla) => Console.WriteLine($"  {what}: {value:0.###} (vanilla {vanilla:0.###})");
 
 	public static void Main(string[] args)
 	{

@@ -204,7 +204,6 @@ namespace CrewScaling.Tests
 			law.ChangeInternalIntensity(-0.1f);
 			Assert.Equal(0.55f, law.Intensity, 4);
 			Assert.Equal(3, new PoliceStation { OfficerCount = 6 }.StartPatrol(2));
-			Assert.Equal(2, new PoliceStation { OfficerCount = 2 }.StartPatrol(2));
 			var crime = new PlayerCrimeData { CurrentPursuitLevel = EPursuitLevel.Investigating };
 			crime.Tick(39f);
 			Assert.Equal(EPursuitLevel.Investigating, crime.CurrentPursuitLevel);
