@@ -1,7 +1,6 @@
 // Stand-in for MelonLoader, which can't be had here: the members the mod and the example host call.
 // Preferences are read from UserData/MelonPreferences.cfg (TOML) under the working directory.
 using System;
-using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
 using Tomlet;

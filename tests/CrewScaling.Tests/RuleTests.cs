@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using ScheduleOne.Cartel;
+using ScheduleOne.DevUtilities;
 using ScheduleOne.Economy;
 using ScheduleOne.Map;
 using ScheduleOne.Variables;
@@ -17,12 +18,10 @@ namespace CrewScaling.Tests
 			Game.Load(0, new Dictionary<string, string> { [Crew.CrewSizeVar] = "9" });
 			Assert.Equal((4, 4f), (Crew.CrewSize, Game.Var(Crew.CrewSizeVar)));
 			// Changed in the save during the session.
-			NetworkSingleton().SetVariableValue(Crew.CrewSizeVar, "-2");
+			NetworkSingleton<VariableDatabase>.Instance.SetVariableValue(Crew.CrewSizeVar, "-2");
 			Host.Frames(10);
 			Assert.Equal((1, 1f), (Crew.CrewSize, Game.Var(Crew.CrewSizeVar)));
 		}
-
-		private static VariableDatabase NetworkSingleton() => ScheduleOne.DevUtilities.NetworkSingleton<VariableDatabase>.Instance;
 
 		[Fact]
 		public void ClientReadsZeroAsOne()
