@@ -54,7 +54,7 @@ namespace CrewScaling
 		{
 			// Host multipliers are kept in thousandths. Example: K 0.40 with crew 3 gives 1.8,
 			// stored as 1800 and read back as 1.8f.
-			if (CrewSize <= 1 || !Config.Enabled.Value) return 1f;
+			if (CrewSize <= MinCrew || !Config.Enabled.Value) return 1f;
 			if (IsHost) return HostMultiplierMilli(system) / 1000f;
 			int milli;
 			// 0 means the host has not written this value yet, so it counts as 1 rather than
@@ -64,7 +64,7 @@ namespace CrewScaling
 
 		private static int HostMultiplierMilli(ScaledSystem system)
 		{
-			if (CrewSize <= 1) return 1000;
+			if (CrewSize <= MinCrew) return 1000;
 			var cfg = Config.Get(system);
 			if (!cfg.Enabled.Value) return 1000;
 			// A negative K counts as 0, so the multiplier never drops below 1. Example: K 0.28
@@ -120,9 +120,9 @@ namespace CrewScaling
 			// Outside a loaded, non-tutorial game everything reverts to vanilla every poll.
 			if (load == null || !load.IsGameLoaded || GameManager.IS_TUTORIAL || NetworkSingleton<VariableDatabase>.Instance == null)
 			{
-				if (resolvedThisSession || CrewSize != 1) Log.Info("Left game session; crew scaling inactive.");
+				if (resolvedThisSession || CrewSize != MinCrew) Log.Info("Left game session; crew scaling inactive.");
 				resolvedThisSession = false;
-				CrewSize = 1;
+				CrewSize = MinCrew;
 				syncedMultiplier.Clear();
 				// Restore the vanilla values captured during a session, so the next session starts from them.
 				LaunderingAndSupplierScaling.ResetSession();
